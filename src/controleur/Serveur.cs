@@ -14,6 +14,7 @@ namespace AtHome_Serveur.controleur
     class Serveur
     {     
         private Thread t;
+        private Socket listener;
         private int portServeur;
         private GestionFichiers listeVideo;
         private GestionFichiers listeAudio;
@@ -51,7 +52,7 @@ namespace AtHome_Serveur.controleur
             IPEndPoint localEndPoint = new IPEndPoint(ipAddress,portServeur);
 
             // Create a TCP/IP socket.
-            Socket listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp );
+            listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp );
 
             // Bind the socket to the local endpoint and listen for incoming connections.
             try
@@ -91,7 +92,16 @@ namespace AtHome_Serveur.controleur
 
             // Get the socket that handles the client request.
             Socket listener = (Socket) ar.AsyncState;
-            Socket handler = listener.EndAccept(ar);
+            Socket handler;
+            try
+            {
+                handler = listener.EndAccept(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                // the server has been stopped
+                return;
+            }
 
             // Create the state object.
             StateObject state = new StateObject();
@@ -185,9 +195,11 @@ namespace AtHome_Serveur.controleur
         {
             if(t.IsAlive){
                 t.Abort();
+                listener.Close();
                 return false;
             } else {
                 updateUrlHttp();
+                t = new Thread(new ThreadStart(StartListening));
                 t.Start();
                 return true;
             }

@@ -17,7 +17,7 @@ namespace AtHome_Serveur.src.vue
     /// </summary>
     public partial class UpdateServer : MetroForm
     {
-        private const string nameExe = "AtHome Server.exe";
+        private const string nameExe = "AtHome Serveur.exe";
         private const string nameBatReplace = "replace_server.bat";
 
         /// <summary>
