@@ -288,12 +288,6 @@ namespace ManagedUPnP
 
     public class SearchCompleteEventArgs : EventArgs
     {
-        public Devices Devices { get; private set; }
-
-        public SearchCompleteEventArgs(Devices devices)
-        {
-            Devices = devices;
-        }
     }
 
     public delegate void DeviceAddedEventHandler(object sender, DeviceAddedEventArgs a);
@@ -346,7 +340,7 @@ namespace ManagedUPnP.Components
                         ServiceAdded?.Invoke(this, new ServiceAddedEventArgs(service));
                     }
                 }
-                SearchComplete?.Invoke(this, new SearchCompleteEventArgs(devices));
+                SearchComplete?.Invoke(this, new SearchCompleteEventArgs());
             }
             catch (SocketException)
             {
