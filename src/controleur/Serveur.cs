@@ -195,6 +195,7 @@ namespace AtHome_Serveur.controleur
         {
             if(t.IsAlive){
                 t.Abort();
+                t.Join();
                 listener.Close();
                 return false;
             } else {
