@@ -47,8 +47,8 @@ namespace AtHome_Serveur.Tests
             foreach (string fichier in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "donnees")))
             {
                 string sousDossier = fichier.EndsWith(".mp3") ? "Music" : "Videos";
-                Directory.CreateDirectory(Path.Combine(Dossier, "C:", "Users", "testeur", sousDossier));
-                File.Copy(fichier, Path.Combine(Dossier, "C:", "Users", "testeur", sousDossier, Path.GetFileName(fichier)));
+                Directory.CreateDirectory(Bibliotheque(sousDossier));
+                File.Copy(fichier, Path.Combine(Bibliotheque(sousDossier), Path.GetFileName(fichier)));
             }
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -68,8 +68,7 @@ namespace AtHome_Serveur.Tests
          */
         public PeripheriquesDlna DemarrerDlna(bool serveurMedia)
         {
-            PeripheriquesDlna p = serveurMedia ? new PeripheriquesDlna(PortSsdp, true, Bibliotheque("Music"), Bibliotheque("Videos"))
-                                               : new PeripheriquesDlna(PortSsdp, true, null, null);
+            PeripheriquesDlna p = new PeripheriquesDlna(PortSsdp, serveurMedia ? Bibliotheque("Music") : null, serveurMedia ? Bibliotheque("Videos") : null);
             peripheriques.Add(p);
             return p;
         }

@@ -68,13 +68,11 @@ namespace AtHome_Serveur.src.vue
         private void bt_majData_Click(object sender, EventArgs e)
         {
             serveur.majData();
-            majAffichage();
         }
 
         private void bt_rechercheDlna_Click(object sender, EventArgs e)
         {
             serveur.rechercheService();
-            majAffichage();
         }
 
         private void bt_choixTv_Click(object sender, EventArgs e)
@@ -84,7 +82,6 @@ namespace AtHome_Serveur.src.vue
             {
                 serveur.Dlna.TvCourante = peripheriqueDlna.IdTv;
             }
-            majAffichage();
         }
 
         private void bt_play_Click(object sender, EventArgs e)

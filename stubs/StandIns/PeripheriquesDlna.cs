@@ -29,7 +29,6 @@ namespace StandIns
 
         private ServeurHttp http;
         private UdpClient ssdp;
-        private bool tv;
         private string dossierMusique;
         private string dossierVideo;
         private List<string> appels = new List<string>();
@@ -43,11 +42,10 @@ namespace StandIns
         }
 
         /// <summary>
-        /// Starts the TV when tv is true, the media server when its folders are given
+        /// Starts the TV, and the media server when its folders are given
         /// </summary>
-        public PeripheriquesDlna(int portSsdp, bool tv, string dossierMusique, string dossierVideo)
+        public PeripheriquesDlna(int portSsdp, string dossierMusique, string dossierVideo)
         {
-            this.tv = tv;
             this.dossierMusique = dossierMusique;
             this.dossierVideo = dossierVideo;
             http = new ServeurHttp(0, Traiter);
@@ -63,7 +61,7 @@ namespace StandIns
 
         private IEnumerable<string> Peripheriques()
         {
-            if (tv) yield return "tv";
+            yield return "tv";
             if (dossierMusique != null) yield return "ms";
         }
 

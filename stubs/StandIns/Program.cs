@@ -13,7 +13,7 @@ namespace StandIns
         {
             if (args.Length >= 2 && args[0] == "dlna")
             {
-                new PeripheriquesDlna(int.Parse(args[1]), true, args.Length >= 4 ? args[2] : null, args.Length >= 4 ? args[3] : null);
+                new PeripheriquesDlna(int.Parse(args[1]), args.Length >= 4 ? args[2] : null, args.Length >= 4 ? args[3] : null);
             }
             else if (args.Length >= 3 && args[0] == "maj")
             {
