@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using AtHome_Serveur.controleur;
 using AtHome_Serveur.modele;
 using AtHome_Serveur.src.modele;
@@ -65,6 +68,12 @@ namespace AtHome_Serveur.Tests
                 Assert.Equal("Play 0 | 1", appels[i + 2]);
             }
             Assert.Equal(new[] { "Play 0 | 1", "Pause 0", "Stop 0" }, appels.GetRange(6, 3));
+
+            File.Copy(Path.Combine(env.Bibliotheque("Videos"), "Concert live.mkv"), Path.Combine(env.Bibliotheque("Videos"), "Tom & Jerry.mkv"));
+            serveur.majData();
+            Assert.Equal("true", Environnement.Envoyer(port, "2|mets tom & jerry sur la tv"));
+            string metadonnees = peripheriques.Appels[10];
+            Assert.Equal("Tom & Jerry.mkv", XDocument.Parse(metadonnees.Substring(metadonnees.IndexOf("<DIDL-Lite"))).Descendants().First(e => e.Name.LocalName == "title").Value);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace AtHome_Serveur.Tests
      */
     class Environnement : IDisposable
     {
-        public const string ErreurFatale = "Erreur fatale : cot? serveur !"; // la réponse part en ASCII
+        public const string ErreurFatale = "Erreur fatale : coté serveur !";
         public static readonly string Racine = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
 
         private List<Serveur> serveurs = new List<Serveur>();
@@ -46,7 +46,7 @@ namespace AtHome_Serveur.Tests
             Dossier = Path.Combine(Path.GetTempPath(), "athome-" + Guid.NewGuid().ToString("N"));
             foreach (string fichier in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "donnees")))
             {
-                string sousDossier = fichier.EndsWith(".mp3") ? "Music" : "Videos";
+                string sousDossier = fichier.EndsWith(".avi") || fichier.EndsWith(".mkv") ? "Videos" : "Music";
                 Directory.CreateDirectory(Bibliotheque(sousDossier));
                 File.Copy(fichier, Path.Combine(Bibliotheque(sousDossier), Path.GetFileName(fichier)));
             }
@@ -116,9 +116,9 @@ namespace AtHome_Serveur.Tests
             using (client)
             {
                 NetworkStream flux = client.GetStream();
-                byte[] donnees = Encoding.ASCII.GetBytes(commande + "<EOF>");
+                byte[] donnees = Encoding.UTF8.GetBytes(commande + "<EOF>");
                 flux.Write(donnees, 0, donnees.Length);
-                return new StreamReader(flux, Encoding.ASCII).ReadToEnd();
+                return new StreamReader(flux, Encoding.UTF8).ReadToEnd();
             }
         }
 

@@ -58,7 +58,7 @@ namespace AtHome_Serveur.Tests
             FenetrePrincipale fenetre = new FenetrePrincipale();
             fenetre.Show();
 
-            Assert.Equal("Music : 2", Controle<Label>(fenetre, "lb_musiques").Text);
+            Assert.Equal("Music : 3", Controle<Label>(fenetre, "lb_musiques").Text);
             Assert.Equal("Videos : 2", Controle<Label>(fenetre, "lb_videos").Text);
             Assert.Equal("DLNA : No DLNA device detected !", Controle<Label>(fenetre, "lb_dlna").Text);
         }
@@ -73,9 +73,9 @@ namespace AtHome_Serveur.Tests
             Assert.Equal("DLNA : " + DlnaTests.NomTv, Controle<Label>(fenetre, "lb_dlna").Text);
             DLNADevice dlna = ((Serveur)typeof(FenetrePrincipale).GetField("serveur", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fenetre)).Dlna;
 
-            dlna.TvCourante = -1;
+            dlna.TvCourante = 1;
             CliquerPuis<PeripheriqueDlna>(Controle<Button>(fenetre, "bt_choixTv"), d => Controle<Button>(d, "bt_annulerPeriph").PerformClick());
-            Assert.Equal(-1, dlna.TvCourante);
+            Assert.Equal(1, dlna.TvCourante);
             CliquerPuis<PeripheriqueDlna>(Controle<Button>(fenetre, "bt_choixTv"), d =>
             {
                 ListView liste = Controle<ListView>(d, "lv_periph");
@@ -124,10 +124,11 @@ namespace AtHome_Serveur.Tests
             liste.Items[0].Selected = true;
             Controle<Button>(dialogue, "bt_modifierActionVocale").PerformClick();
             Assert.Equal("allume lumiere", Controle<TextBox>(dialogue, "tb_mots").Text);
-            Assert.Empty(liste.Items);
-            Assert.Empty(File.ReadAllLines("actionsvocales.txt"));
+            Assert.Single(liste.Items);
+            Assert.Equal(new[] { ligne }, File.ReadAllLines("actionsvocales.txt"));
 
-            ajouter("Lumière", "allume lumiere");
+            ajouter("Lumière", "allume la lumiere");
+            Assert.Equal(new[] { "Lumière|allume la lumiere|touch|" + temoin }, File.ReadAllLines("actionsvocales.txt"));
             liste.Items[0].Selected = true;
             Controle<Button>(dialogue, "bt_supprimerActionVocale").PerformClick();
             Assert.Empty(liste.Items);

@@ -23,13 +23,14 @@ namespace AtHome_Serveur.Tests
         [Fact]
         public void ListesDesMusiquesEtDesVideosLuesParTagLib()
         {
+            File.WriteAllText(Path.Combine(env.Bibliotheque("Music"), "Abime.mp3"), "pas un mp3");
             int port;
             env.DemarrerServeur(new List<ActionVocale>(), out port);
 
             string musiques = Environnement.Envoyer(port, "3");
             Assert.Contains("Premier titre!00:00:01!Artiste Un!Album Un!2001!Commentaire un/", musiques);
             Assert.Contains("Unknown!00:00:00!Unknown!Unknown!0!Unknown/", musiques);
-            Assert.Equal(2, musiques.Split('/').Length - 1);
+            Assert.Equal(3, musiques.Split('/').Length - 1);
 
             string videos = Environnement.Envoyer(port, "4");
             Assert.Contains("Film de vacances!00:00:01/", videos);
@@ -57,17 +58,20 @@ namespace AtHome_Serveur.Tests
         public void PhraseVocale_ActionPuisRechercheDuFichier()
         {
             string temoin = Path.Combine(env.Dossier, "lumiere allumee");
-            List<ActionVocale> actions = new List<ActionVocale> { new ActionVocale("Lumière", "allume lumiere", "touch", temoin) };
+            List<ActionVocale> actions = new List<ActionVocale> { new ActionVocale("Lumière", "allume lumière", "touch", temoin) };
             int port;
             env.DemarrerServeur(actions, out port);
 
-            Assert.Equal("true", Environnement.Envoyer(port, "2|allume la lumiere du salon"));
+            Assert.Equal("true", Environnement.Envoyer(port, "2|allume la lumière du salon"));
             Environnement.Attendre(() => File.Exists(temoin));
             Assert.True(File.Exists(temoin));
 
             Assert.Equal("true", Environnement.Envoyer(port, "2|mets la chanson du matin"));
             Environnement.Attendre(() => env.JournalVlc() != "");
             Assert.Contains("Chanson du matin.mp3", env.JournalVlc());
+            Assert.Equal("true", Environnement.Envoyer(port, "2|joue nuit blanche"));
+            Environnement.Attendre(() => env.JournalVlc().Contains("Nuit blanche.flac"));
+            Assert.Contains("Nuit blanche.flac", env.JournalVlc());
 
             Assert.Equal("false", Environnement.Envoyer(port, "2|la lumiere du soir"));
         }

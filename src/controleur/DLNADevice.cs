@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security;
 using System.Xml.Linq;
 using ManagedUPnP;
 using ManagedUPnP.Components;
@@ -58,9 +59,14 @@ namespace AtHome_Serveur.controleur
 
         public void StartSearch()
         {
+            if (dDiscovery != null)
+            {
+                dDiscovery.Active = false;
+            }
             dDiscovery = new UPnPDiscovery();
             this.listeTvServiceAvTransport.Clear();
             this.pcMediaServer = null;
+            this.tvCourante = 0;
             this.dDiscovery.SearchURI = "";
 
             this.dDiscovery.DeviceAdded += new DeviceAddedEventHandler(UPnP_DeviceAdded);
@@ -356,10 +362,10 @@ namespace AtHome_Serveur.controleur
                             f.UrlHttp,
                             "<DIDL-Lite xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\">"+
                             "<item>" +
-                                "<dc:title>"+f.NomFichier+"</dc:title>" +
+                                "<dc:title>"+SecurityElement.Escape(f.NomFichier)+"</dc:title>" +
                                 "<upnp:class>object.item.videoItem</upnp:class>" +
-                                "<res duration=\""+f.Duree+"\" protocolInfo=\"file-get:*:video/mp4::DLNA.ORG_OP=01;DLNA.ORG_CI=0;DLNA.ORG_FLAGS=017000 00000000000000000000000000\">"+ 
-                                f.UrlHttp+
+                                "<res duration=\""+f.Duree+"\" protocolInfo=\"http-get:*:video/mp4:DLNA.ORG_OP=01;DLNA.ORG_CI=0;DLNA.ORG_FLAGS=01700000000000000000000000000000\">"+ 
+                                SecurityElement.Escape(f.UrlHttp)+
                                 "</res>" +
                             "</item>" +
                             "</DIDL-Lite>"};
@@ -372,13 +378,13 @@ namespace AtHome_Serveur.controleur
                             fAudio.UrlHttp,
                             "<DIDL-Lite xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\">" +
                             "<item>" +
-                                "<dc:title>"+fAudio.NomFichier+"</dc:title>" +
-                                "<upnp:artist>"+fAudio.Artiste+"</upnp:artist>" +
-                                "<upnp:album>"+fAudio.Album+"</upnp:album>" +
+                                "<dc:title>"+SecurityElement.Escape(fAudio.NomFichier)+"</dc:title>" +
+                                "<upnp:artist>"+SecurityElement.Escape(fAudio.Artiste)+"</upnp:artist>" +
+                                "<upnp:album>"+SecurityElement.Escape(fAudio.Album)+"</upnp:album>" +
                                 "<dc:date>"+fAudio.Annee+"</dc:date>" +
                                 "<upnp:class>object.item.audioItem.musicTrack</upnp:class>" +
-                                "<res duration=\""+fAudio.Duree+"\" protocolInfo=\"file-get:*:audio/mp3::DLNA.ORG_OP=01;DLNA.ORG_CI=0;DLNA.ORG_FLAGS=017000 00000000000000000000000000\">"+ 
-                                fAudio.UrlHttp+
+                                "<res duration=\""+fAudio.Duree+"\" protocolInfo=\"http-get:*:audio/mp3:DLNA.ORG_OP=01;DLNA.ORG_CI=0;DLNA.ORG_FLAGS=01700000000000000000000000000000\">"+ 
+                                SecurityElement.Escape(fAudio.UrlHttp)+
                                 "</res>" +
                             "</item>" +
                             "</DIDL-Lite>" };

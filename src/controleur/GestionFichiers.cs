@@ -83,7 +83,16 @@ namespace AtHome_Serveur.controleur
 
                 for (int i = 0; i < fileInfo.Length; i++)
                 {
-                    Fichier f = this.getFileByPath(fileInfo[i]);
+                    Fichier f = null;
+                    try
+                    {
+                        f = this.getFileByPath(fileInfo[i]);
+                    }
+                    catch (Exception e)
+                    {
+                        //fichier illisible par TagLib : il n'est pas ajouté
+                        Console.WriteLine(e.ToString());
+                    }
                     if (f != null)
                     {
                         this.listeFiles.Add(f);
@@ -102,7 +111,7 @@ namespace AtHome_Serveur.controleur
             {
                 int nbMotCompris = 0;
 
-                String nomFichier = f.NomFichier.Substring(0, f.NomFichier.Length - 4).ToLower();
+                String nomFichier = Path.GetFileNameWithoutExtension(f.NomFichier).ToLower();
                 String[] arrStr = nomFichier.Split(' ');
 
                 foreach (String str in arrStr)

@@ -55,6 +55,10 @@ namespace AtHome_Serveur.src.controleur
         public void DeleteFile(int i)
         {
             playlist.RemoveAt(i);
+            if (indiceLecture > 0 && indiceLecture >= playlist.Count)
+            {
+                indiceLecture--;
+            }
         }
 
         public void AddFile(Fichier f)

@@ -119,12 +119,22 @@ namespace AtHome_Serveur.controleur
             Socket handler = state.workSocket;
 
             // Read data from the client socket. 
-            int bytesRead = handler.EndReceive(ar);
+            int bytesRead;
+            try
+            {
+                bytesRead = handler.EndReceive(ar);
+            }
+            catch (SocketException)
+            {
+                // the client has reset the connection
+                handler.Close();
+                return;
+            }
 
             if (bytesRead > 0)
             {
                 // There  might be more data, so store the data received so far.
-                state.sb.Append(Encoding.ASCII.GetString( state.buffer, 0, bytesRead ) );
+                state.sb.Append(Encoding.UTF8.GetString( state.buffer, 0, bytesRead ) );
 
                 // Check for end-of-file tag. If it is not there, read 
                 // more data.
@@ -154,7 +164,7 @@ namespace AtHome_Serveur.controleur
                     }
                     
                     //on envoit la réponse au client
-                    byte[] byteData = Encoding.ASCII.GetBytes(reponse);
+                    byte[] byteData = Encoding.UTF8.GetBytes(reponse);
                     handler.BeginSend(byteData, 0, byteData.Length, 0, new AsyncCallback(SendCallback), handler);
                     
                     
@@ -166,6 +176,11 @@ namespace AtHome_Serveur.controleur
                     handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReadCallback), state);
                 
                 }
+            }
+            else
+            {
+                // the client has closed the connection before the end-of-file tag
+                handler.Close();
             }
         }
 

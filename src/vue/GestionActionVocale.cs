@@ -13,6 +13,7 @@ namespace AtHome_Serveur.src.vue
     public class GestionActionVocale : MetroFramework.Forms.MetroForm
     {
         List<ActionVocale> listeActionVocale;
+        ActionVocale actionModifiee;   //action en cours de modification, remplacée à l'ajout
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button bt_ajoutActionVocale;
@@ -50,16 +51,18 @@ namespace AtHome_Serveur.src.vue
                 && !tb_label.Text.Contains('|') && !tb_cmd.Text.Contains('|') && !tb_mots.Text.Contains('|') && !tb_args.Text.Contains('|'))
             {
                 ActionVocale av = new ActionVocale(tb_label.Text,tb_mots.Text,tb_cmd.Text,tb_args.Text);
+                listeActionVocale.Remove(actionModifiee);
+                actionModifiee = null;
                 listeActionVocale.Add(av);
                 saveActionsVocales();
+
+                tb_mots.Text = "";
+                tb_args.Text = "";
+                tb_label.Text = "";
+                tb_cmd.Text = "";
             }
 
             updateView();
-
-            tb_mots.Text = "";
-            tb_args.Text = "";
-            tb_label.Text = "";
-            tb_cmd.Text = "";
         }
 
         private void bt_supprimerActionVocale_Click(object sender, EventArgs e)
@@ -111,7 +114,7 @@ namespace AtHome_Serveur.src.vue
                 tb_label.Text = av.Label;
                 tb_cmd.Text = av.Cmd;
 
-                listeActionVocale.RemoveAt(i.Index);
+                actionModifiee = av;
             }
             updateView();
             saveActionsVocales();

@@ -37,7 +37,7 @@ namespace AtHome_Serveur.src.vue
 
         private void initSelectedIndex()
         {
-            if (listeTvServiceAvTransport.Count >= 1 && idTv >= 0)
+            if (idTv < listeTvServiceAvTransport.Count && idTv >= 0)
             {
                 lv_periph.Items[idTv].Selected = true;
                 lv_periph.Items[idTv].Focused = true;

@@ -43,7 +43,7 @@ namespace AtHome_Serveur.src.vue
                 double toReceive1 = receive / 1024;
                 double toReceive2 = double.Parse(e.TotalBytesToReceive.ToString());
                 double toReceive3 = toReceive2 / 1024;
-                double percentage = receive / toReceive2 * 100;
+                double percentage = e.ProgressPercentage;
 
                 this.pb_telechMajLauncher.Value = int.Parse(Math.Truncate(percentage).ToString());
                 string b = Math.Truncate(toReceive3) + " Ko";

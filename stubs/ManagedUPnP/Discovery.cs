@@ -298,7 +298,7 @@ namespace ManagedUPnP
 namespace ManagedUPnP.Components
 {
     /// <summary>
-    /// Searches devices in the background once Active is set
+    /// Searches devices in the background once Active is set; once it is unset, no more devices are told
     /// </summary>
     public class UPnPDiscovery
     {
@@ -332,7 +332,7 @@ namespace ManagedUPnP.Components
             try
             {
                 Devices devices = Discovery.Search(SearchURI, 2000, int.MaxValue);
-                foreach (Device device in devices)
+                foreach (Device device in devices.TakeWhile(d => active))
                 {
                     DeviceAdded?.Invoke(this, new DeviceAddedEventArgs(device));
                     foreach (Service service in device.Services)
