@@ -117,7 +117,6 @@ namespace AtHome_Serveur.src.vue
                 actionModifiee = av;
             }
             updateView();
-            saveActionsVocales();
         }
 
         public void saveActionsVocales()
