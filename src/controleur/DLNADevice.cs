@@ -224,7 +224,6 @@ namespace AtHome_Serveur.controleur
             XDocument xmlDoc = this.formatXDocument(retour);
 
             XNamespace dc = "http://purl.org/dc/elements/1.1/";
-            XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
               
             if(xmlDoc != null){
                 IEnumerable<XElement> containers = xmlDoc.Root.Elements().Where(p => p.Name.LocalName == "container");
@@ -252,9 +251,6 @@ namespace AtHome_Serveur.controleur
 
             XDocument xmlDoc = this.formatXDocument(retour);
             
-            XNamespace dc = "http://purl.org/dc/elements/1.1/";
-            XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
-
 
             if (xmlDoc != null)
             { 
@@ -297,22 +293,22 @@ namespace AtHome_Serveur.controleur
             XDocument xmlDoc = this.formatXDocument(retourString);
 
             XNamespace dc = "http://purl.org/dc/elements/1.1/";
-            XNamespace upnp = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
+            XNamespace didl = "urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/";
 
 
             if (xmlDoc != null)
             {
-                IEnumerable<XElement> containers = xmlDoc.Root.Elements().Where(p => p.Name.LocalName == "item");
-                foreach (XElement container in containers)
+                IEnumerable<XElement> items = xmlDoc.Root.Elements().Where(p => p.Name.LocalName == "item");
+                foreach (XElement item in items)
                 {
                     String urlHttp = "";
-                    String title = container.Element(dc + "title").Value;
-                    foreach (XElement container2 in container.Descendants(upnp + "res"))
+                    String title = item.Element(dc + "title").Value;
+                    foreach (XElement elementRes in item.Descendants(didl + "res"))
                     {
 
-                        if (container2.Value.Contains(type) && urlHttp.Equals(""))
+                        if (elementRes.Value.Contains(type) && urlHttp.Equals(""))
                         {
-                            urlHttp = (container2.Value);
+                            urlHttp = elementRes.Value;
                             urlHttp = urlHttp.Replace("127.0.0.1", AtHome_Serveur.src.utils.Outils.getIpLocale());
                             urlHttp = urlHttp.Replace("[::1]", AtHome_Serveur.src.utils.Outils.getIpLocale());
                         }
@@ -424,7 +420,7 @@ namespace AtHome_Serveur.controleur
             if (listeTvServiceAvTransport.Count > 0)
             {
                 Object[] arg = { "0" };
-                Object[] result = listeTvServiceAvTransport[tvCourante].Service.InvokeAction("Pause", arg);
+                listeTvServiceAvTransport[tvCourante].Service.InvokeAction("Pause", arg);
                 return "true";
             }
             return "false";
