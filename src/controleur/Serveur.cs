@@ -13,7 +13,7 @@ namespace AtHome_Serveur.controleur
 {
     class Serveur
     {     
-        private Thread t;
+        private Thread threadEcoute;
         private Socket listener;
         private int portServeur;
         private GestionFichiers listeVideo;
@@ -41,7 +41,7 @@ namespace AtHome_Serveur.controleur
             portServeur = port;
             dlna = new DLNADevice();
 
-            t = new Thread(new ThreadStart(StartListening));
+            threadEcoute = new Thread(new ThreadStart(StartListening));
             majData();                
         }
 
@@ -208,15 +208,15 @@ namespace AtHome_Serveur.controleur
 
         public bool switchStateServer()
         {
-            if(t.IsAlive){
-                t.Abort();
-                t.Join();
+            if(threadEcoute.IsAlive){
+                threadEcoute.Abort();
+                threadEcoute.Join();
                 listener.Close();
                 return false;
             } else {
                 updateUrlHttp();
-                t = new Thread(new ThreadStart(StartListening));
-                t.Start();
+                threadEcoute = new Thread(new ThreadStart(StartListening));
+                threadEcoute.Start();
                 return true;
             }
         }
