@@ -34,20 +34,20 @@ namespace AtHome_Serveur.src.utils
             //Execution de la commande systeme cmd
             Console.WriteLine(cmd+ " "+ arguments);
             String res = "false";
-            System.Diagnostics.Process pc = new System.Diagnostics.Process();
+            System.Diagnostics.Process processus = new System.Diagnostics.Process();
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
 
             startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             startInfo.FileName = cmd;
             startInfo.Arguments = arguments;
-            pc.StartInfo = startInfo;
+            processus.StartInfo = startInfo;
 
-            bool status = pc.Start();
+            bool status = processus.Start();
             if (status){
                 res = "true";
             }
 
-            pc.Close();
+            processus.Close();
 
             return res;
         }
@@ -57,12 +57,11 @@ namespace AtHome_Serveur.src.utils
             //Création du fichier .bat s'il n'existe pas
             if (!File.Exists(nameBatReplace))
             {
-                String l1 = "ping 1.1.1.1 -n 1 -w 3000 > nul";
-                String l2 = "copy \"tmp\\AtHome Serveur.exe\" \"AtHome Serveur.exe\"";
-                String l3 = "rd \"tmp\" /S /Q";
-                String l4 = "start \"\" \"AtHome Serveur.exe\"";
-
-                String[] lines = { l1, l2, l3, l4};
+                String[] lines = {
+                    "ping 1.1.1.1 -n 1 -w 3000 > nul",
+                    "copy \"tmp\\AtHome Serveur.exe\" \"AtHome Serveur.exe\"",
+                    "rd \"tmp\" /S /Q",
+                    "start \"\" \"AtHome Serveur.exe\""};
 
                 // WriteAllLines creates a file, writes a collection of strings to the file,
                 // and then closes the file.  You do NOT need to call Flush() or Close().
@@ -110,7 +109,7 @@ namespace AtHome_Serveur.src.utils
             return GetRegistryValue(keyPath, keyName);
         }
 
-        public static void InstallSoftware()
+        public static void AfficherLogicielsInstalles()
         {
             String name = "";
             String date = "";
@@ -123,23 +122,9 @@ namespace AtHome_Serveur.src.utils
                 RegistryKey skKey = uninstallKey.OpenSubKey(skName);
                 try
                 {
-                    //Recupere le nom d'install et ça version
+                    //Recupere le nom d'install et sa date
                     name = skKey.GetValue("DisplayName").ToString();
                     
-                    try
-                    { skKey.GetValue("DisplayVersion").ToString(); }catch
-                    {  }
-
-                    try
-                    { skKey.GetValue("Publisher").ToString(); }catch
-                    {  }
-
-                    try
-                    { skKey.GetValue("URLInfoAbout").ToString(); }catch
-                    {  }
-                    try
-                    { skKey.GetValue("HelpLink").ToString(); }catch
-                    {  }
                     try
                     {
                         date = skKey.GetValue("InstallDate").ToString();
