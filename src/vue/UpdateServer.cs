@@ -39,17 +39,12 @@ namespace AtHome_Serveur.src.vue
         {
             try
             {
-                double receive = double.Parse(e.BytesReceived.ToString());
-                double toReceive1 = receive / 1024;
-                double toReceive2 = double.Parse(e.TotalBytesToReceive.ToString());
-                double toReceive3 = toReceive2 / 1024;
-                double percentage = e.ProgressPercentage;
+                double koRecus = e.BytesReceived / 1024.0;
+                double koTotal = e.TotalBytesToReceive / 1024.0;
 
-                this.pb_telechMajLauncher.Value = int.Parse(Math.Truncate(percentage).ToString());
-                string b = Math.Truncate(toReceive3) + " Ko";
-                string a = Math.Truncate(toReceive1) + " Ko";
-                this.lb_progression.Text = a + " / " + b;
-                this.lb_pourcentage.Text = Math.Truncate(percentage) + "%";
+                this.pb_telechMajLauncher.Value = e.ProgressPercentage;
+                this.lb_progression.Text = Math.Truncate(koRecus) + " Ko / " + Math.Truncate(koTotal) + " Ko";
+                this.lb_pourcentage.Text = e.ProgressPercentage + "%";
             }
             catch (Exception)
             {
