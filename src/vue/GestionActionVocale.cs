@@ -70,9 +70,9 @@ namespace AtHome_Serveur.src.vue
             ListView.SelectedListViewItemCollection items = lv_actionsVocales.SelectedItems;
             for (int j = items.Count - 1; j >= 0; j--)
             {
-                ListViewItem i = items[j];
-                Console.WriteLine(i.Index);
-                listeActionVocale.RemoveAt(i.Index);
+                ListViewItem item = items[j];
+                Console.WriteLine(item.Index);
+                listeActionVocale.RemoveAt(item.Index);
             }
 
             updateView();
@@ -107,8 +107,8 @@ namespace AtHome_Serveur.src.vue
             ListView.SelectedListViewItemCollection items = lv_actionsVocales.SelectedItems;
             if (items.Count == 1)
             {
-                ListViewItem i = items[0];
-                ActionVocale av = listeActionVocale[i.Index];
+                ListViewItem item = items[0];
+                ActionVocale av = listeActionVocale[item.Index];
                 tb_mots.Text = av.ListeMots;
                 tb_args.Text = av.Args;
                 tb_label.Text = av.Label;
@@ -136,10 +136,10 @@ namespace AtHome_Serveur.src.vue
         {
             if (File.Exists("actionsvocales.txt"))
             {
-                String[] file = File.ReadAllLines("actionsvocales.txt", Encoding.Default);
+                String[] lignes = File.ReadAllLines("actionsvocales.txt", Encoding.Default);
 
                 String[] actionVocale;
-                foreach (String line in file)
+                foreach (String line in lignes)
                 {
                     actionVocale = line.Split('|');
                     if (actionVocale.Length == 4)

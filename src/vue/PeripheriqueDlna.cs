@@ -60,8 +60,8 @@ namespace AtHome_Serveur.src.vue
         private void bt_okPeriph_Click(object sender, EventArgs e)
         {
             //on recupére l'index choisie
-            int id = lv_periph.SelectedIndices.Count;
-            if (id == 1)
+            int nbSelectionnes = lv_periph.SelectedIndices.Count;
+            if (nbSelectionnes == 1)
             {
                 Console.WriteLine(lv_periph.SelectedIndices[0].ToString());
                 idTv = lv_periph.SelectedIndices[0];
