@@ -213,8 +213,7 @@ namespace AtHome_Serveur.controleur
                 return tabRetour;
             }
 
-            int[] t = { 0, 0 };
-            return t;
+            return new int[] { 0, 0 };
         }
 
         private int[] getContainerIdParent(String retour)

@@ -54,7 +54,7 @@ namespace AtHome_Serveur.src.modele
          */
         public String executeActionVocale()
         {
-            return AtHome_Serveur.src.utils.Outils.executeCmd(cmd, "\""+ args + "\"");
+            return Outils.executeCmd(cmd, "\""+ args + "\"");
         }
 
         /**
